@@ -164,7 +164,7 @@ public static class Program
 		AddEnemy("Spider", 8f, 5f, true);
 		AddEnemy("Ghoul", -5f, -5f, false);
 		Make("SafeZone", 4f, 2.5f, null, 1.5f).tag = "SafeZone";
-		AddClips(Make("Storm", 0f, 0f, null, 0f).AddComponent<Lightnings>());
+		AddClips(Make("Storm", 0f, 0f, null, 0f).AddComponent<LightingManager>());
 		Make("Tree", 4f, 4f, null, 0f).AddComponent<PlaneRotate>();
 		Make("Grave", -2f, 5f, null, 0f).AddComponent<KeepAlign>();
 	}

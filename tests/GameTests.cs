@@ -189,6 +189,11 @@ public class GameTests
 	public void LightningStrikesAfterEightToEighteenSeconds()
 	{
 		Level(50f, -50f);
+		// Unity attaches a script only when its class is named as its file.
+		foreach(MonoBehaviour vScript in Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			Assert.True(File.Exists("../../../../src/Assets/Scripts/" + vScript.GetType().Name + ".cs"), vScript.GetType().Name);
+		}
 		int vFrames = 0;
 		while(!Out.ToString().Contains("Lightning") && vFrames++ < 950)
 		{

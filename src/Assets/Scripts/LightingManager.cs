@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Lightnings : MonoBehaviour
+public class LightingManager : MonoBehaviour
 {
 	public float MinDelay;
 	public float MaxDelay;
