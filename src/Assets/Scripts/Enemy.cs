@@ -139,8 +139,7 @@ public class Enemy : MonoBehaviour
 				}
 
 				Vector3 NewPosition = transform.position + MoveChoice * DeltaTime * vSpeedMove;
-				Rigidbody2D C=GetComponent<Rigidbody2D>();
-				C.MovePosition(new Vector2(NewPosition.x,NewPosition.y));
+				GetComponent<Rigidbody2D>().MovePosition(new Vector2(NewPosition.x,NewPosition.y));
 				
 				bIsMirror = MoveChoice.x<0f;
 				if(Vector3.Distance(LastPosition,transform.position)>0.01f)

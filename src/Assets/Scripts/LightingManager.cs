@@ -34,7 +34,7 @@ public class LightingManager : MonoBehaviour
 	void CreateNewStrike()
 	{
 		NextStrike = Random.Range (MinDelay, MaxDelay);
-		CurStrikeNum = Random.Range(1f,(float)MaxLightningStrikes);
+		CurStrikeNum = Random.Range(1f,MaxLightningStrikes);
 	}
 
 	// Update is called once per frame

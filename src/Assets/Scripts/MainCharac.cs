@@ -96,8 +96,7 @@ public class MainCharac : MonoBehaviour
 	void SetPos(Vector3 NewPos)
 	{
 		NewPos.z = (NewPos.y-DecalY) * InvTan30;
-		Rigidbody2D C=GetComponent<Rigidbody2D>();
-		C.MovePosition(new Vector2(NewPos.x,NewPos.y));
+		GetComponent<Rigidbody2D>().MovePosition(new Vector2(NewPos.x,NewPos.y));
 	}
 
 	void FixedUpdate ()
@@ -123,8 +122,7 @@ public class MainCharac : MonoBehaviour
 
 			float ValueCut =  vInitMaskValue*vDeathMaskValue*vWinMaskValue;
 		
-			Renderer C=MaskScreen.GetComponent<Renderer>();
-			C.material.SetFloat("_Cutoff",ValueCut);
+			MaskScreen.GetComponent<Renderer>().material.SetFloat("_Cutoff",ValueCut);
 			if(ValueCut < 0.99f)
 			{
 				MaskScreen.SetActive(true);
