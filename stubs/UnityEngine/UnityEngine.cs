@@ -392,6 +392,7 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
+		public const float PI = MathF.PI;
 		public const float Deg2Rad = MathF.PI / 180f;
 
 		public static float Tan(float F)

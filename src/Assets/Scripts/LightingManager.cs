@@ -54,7 +54,7 @@ public class LightingManager : MonoBehaviour
 
 		float Intensity = Mathf.Clamp01((1f-Mathf.Abs((LastStrikeTime-vIntero)/vIntero))*1f);
 
-		float Sinus = Mathf.Sin(LastStrikeTime*2f*3.1415927f*CurStrikeNum);
+		float Sinus = Mathf.Sin(LastStrikeTime*2f*Mathf.PI*CurStrikeNum);
 
 		Intensity *= Mathf.Clamp01(Sinus*3f+0.5f);
 

@@ -22,6 +22,6 @@ public class PlaneRotate : MonoBehaviour
 
 		CumulTime += Speed*DT;
 
-		transform.Rotate(0,Mathf.Sin(CumulTime+Phase*3.1415927f*2f)*Intensity,0);
+		transform.Rotate(0,Mathf.Sin(CumulTime+Phase*Mathf.PI*2f)*Intensity,0);
 	}
 }
