@@ -50,9 +50,9 @@ public class LightingManager : MonoBehaviour
 			AudioSource.PlayClipAtPoint(vSFX,MainCharac.MC.transform.position);
 		}
 
-		float vIntero = 0.3f*CurStrikeNum;
+		float vFlashPeak = 0.3f*CurStrikeNum;
 
-		float Intensity = Mathf.Clamp01((1f-Mathf.Abs((LastStrikeTime-vIntero)/vIntero))*1f);
+		float Intensity = Mathf.Clamp01((1f-Mathf.Abs((LastStrikeTime-vFlashPeak)/vFlashPeak))*1f);
 
 		float Sinus = Mathf.Sin(LastStrikeTime*2f*Mathf.PI*CurStrikeNum);
 

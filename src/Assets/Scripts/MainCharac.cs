@@ -160,17 +160,17 @@ public class MainCharac : MonoBehaviour
 			return;
 		}
 
-		bool vAllOpened = false;
+		bool vKeyMissing = false;
 
 		for(int i=0;i<Keys.Length;i++)
 		{
 			if(!Keys[i])
 			{
-				vAllOpened = true;
+				vKeyMissing = true;
 			}
 		}
 
-		if(!vAllOpened)
+		if(!vKeyMissing)
 		{
 			bIsWin = true;
 		}
@@ -195,11 +195,11 @@ public class MainCharac : MonoBehaviour
 
 		bool IsAnim = false;
 
-		Vector3 XVec = new Vector3(0f,0f,0f);
+		Vector3 vMoveDir = new Vector3(0f,0f,0f);
 
 		if(vKey_Left)
 		{
-			XVec.x -= vMvt;
+			vMoveDir.x -= vMvt;
 			IsAnim = true;
 
 			bIsMirror = true;
@@ -207,7 +207,7 @@ public class MainCharac : MonoBehaviour
 		}
 		if(vKey_Right)
 		{
-			XVec.x += vMvt;
+			vMoveDir.x += vMvt;
 			IsAnim = true;
 
 			bIsMirror = false;
@@ -215,22 +215,22 @@ public class MainCharac : MonoBehaviour
 		}
 		if(vKey_Up)
 		{
-			XVec.y += vMvt;
+			vMoveDir.y += vMvt;
 			IsAnim = true;
 
 			bIsGoUp = true;
 		}
 		if(vKey_Down)
 		{
-			XVec.y -= vMvt;
+			vMoveDir.y -= vMvt;
 			IsAnim = true;
 
 			bIsGoUp = false;
 		}
 
-		XVec.Normalize();
+		vMoveDir.Normalize();
 
-		vPP += XVec*vMvt;
+		vPP += vMoveDir*vMvt;
 
 		// Angle of light.
 		if(vKey_Left && !vKey_Right)
@@ -268,10 +268,10 @@ public class MainCharac : MonoBehaviour
 
 		LampAngle = WantedAngle;
 
-		Quaternion FLCamQ = Quaternion.Euler (new Vector3 (-30f, 0,0));
-		Quaternion BRCamQ = Quaternion.Euler (new Vector3 (0f, WantedAngle,0));
+		Quaternion vLampTiltQ = Quaternion.Euler (new Vector3 (-30f, 0,0));
+		Quaternion vLampTurnQ = Quaternion.Euler (new Vector3 (0f, WantedAngle,0));
 
-		Lamp.transform.localRotation = Quaternion.Lerp(Lamp.transform.localRotation,FLCamQ*BRCamQ,DeltaTime*10f);
+		Lamp.transform.localRotation = Quaternion.Lerp(Lamp.transform.localRotation,vLampTiltQ*vLampTurnQ,DeltaTime*10f);
 
 
 		// Hips
